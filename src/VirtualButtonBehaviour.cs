@@ -1,0 +1,6 @@
+using Qualcomm.Vuforia;
+
+/// <summary>
+/// Concrete, empty subclass. All behaviour comes from the Vuforia abstract base.
+/// </summary>
+public class VirtualButtonBehaviour : VirtualButtonAbstractBehaviour {}
