@@ -1,4 +1,5 @@
 using UnityEngine;
+using Qualcomm.Vuforia;
 
 /// <summary>
 /// Switches the AR camera and image tracker on or off together, showing the fallback object in the

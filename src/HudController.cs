@@ -1,4 +1,5 @@
 using UnityEngine;
+using Qualcomm.Vuforia;
 using UnityEngine.UI;
 
 public class HudController : MonoBehaviour {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Qualcomm.Vuforia;
 
 // Attempting to minimize video rendering glitch by only allow the
 // webview object (UniWebView in this case) to live when not in AR mode.
