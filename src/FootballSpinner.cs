@@ -58,8 +58,7 @@ public class FootballSpinner : MonoBehaviour
                     Commands.ChangeTo(textureWidth, initialWidth, 0.5f*AnimationTime, Ease.OutCubic()))));
         }));
 
-        // The handler only enqueues behind the endless loop, so a load event that arrives before
-        // this point is missed.
+        // A load event that arrives before this point is missed.
         Events.instance.AddListener<WebViewLoadCompleteEvent>(HandleWebViewLoadCompleteEvent);
     }
 
@@ -75,7 +74,8 @@ public class FootballSpinner : MonoBehaviour
 
     void HandleWebViewLoadCompleteEvent(WebViewLoadCompleteEvent e)
     {
-        // display the coach mark for a bit and remove it again
+        // display the coach mark for a bit and remove it again; a fresh queue ends the endless spin
+        _queue = new CommandQueue();
         _queue.Enqueue(Commands.WaitForSeconds(1));
         // Destroying the object also runs OnDestroy, which removes the listener.
         _queue.Enqueue(Commands.Do(() => Destroy(this.gameObject)));
