@@ -26,7 +26,7 @@ public class EnableDisableAR : MonoBehaviour {
 		if( _cameraCanBeEnabled )
 		{
 			if( ObjectEnabledWhenARDisabled )
-				ObjectEnabledWhenARDisabled.SetActive( value );
+				ObjectEnabledWhenARDisabled.SetActive( !value );
 			
 			// Looks the camera up by the name "ARCamera"; if it is renamed, QCARBehaviour is left
 			// as it was.
@@ -58,7 +58,8 @@ public class EnableDisableAR : MonoBehaviour {
 
 	private void HandleInitializationCompleteEvent( InitializationCompleteEvent e )
 	{
-		// AR always starts off once initialization completes.
+		// AR always starts off once initialization completes, and may be switched from then on.
+		_cameraCanBeEnabled = true;
 		SetAREnabled( false );
 	}
 	private void HandleEnableAREvent( EnableAREvent e )

@@ -51,6 +51,7 @@ public class WireframeTrackableEventHandler : MonoBehaviour, ITrackableEventHand
 		// The trackable reference is set here, since this handler is only registered when one was
 		// found.
 		Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
+		Events.instance.Raise(new TrackingStateChangedEvent(true));
 	}
 
 	private void OnTrackingLost() {
@@ -74,5 +75,6 @@ public class WireframeTrackableEventHandler : MonoBehaviour, ITrackableEventHand
 		}
 		
 		Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
+		Events.instance.Raise(new TrackingStateChangedEvent(false));
 	}
 }

@@ -18,6 +18,15 @@ public abstract class HostTest : IDisposable
 
     protected void Start(string platform = "IPhonePlayer", bool torch = true) { Host = new Host(platform, torch, Prefs); }
 
+    protected const string EnableAR = "page uniwebview://call?params=EnableAR|true";
+
+    /// <summary>Starts the host and lets the page turn AR on.</summary>
+    protected string StartAR(string platform = "IPhonePlayer", bool torch = true)
+    {
+        Start(platform, torch);
+        return Run("wait 0.3", "frames 16", EnableAR, "frames 3");
+    }
+
     /// <summary>Runs the commands and returns what they printed.</summary>
     protected string Run(params string[] commands)
     {
