@@ -100,10 +100,10 @@ public static class Levels
         controller.PopupImages = new[] { Add<Image>(popup), controller.JoinButton.GetComponent<Image>(), controller.MaybeLaterButton.GetComponent<Image>() };
     }
 
-    static GameObject Shown(string name, Transform parent, Vector3 position, bool hidden = true)
+    static GameObject Shown(string name, Transform parent, Vector3 position)
     {
         GameObject go = Make(name, parent, position);
-        Add<MeshRenderer>(go).enabled = !hidden;
+        Add<MeshRenderer>(go);
         return go;
     }
 
@@ -112,7 +112,6 @@ public static class Levels
         BoxCollider box = Add<BoxCollider>(go);
         box.size = size;
         box.isTrigger = trigger;
-        box.enabled = false;
         return box as T;
     }
 
@@ -123,13 +122,13 @@ public static class Levels
         Add<TrackableBehaviour>(poster).TrackableName = "poster";
         Add<WireframeTrackableEventHandler>(poster);
         GameObject frame = Shown("PosterFrame", poster.transform, Vector3.zero);
-        Add<WireframeBehaviour>(frame).enabled = false;
-        GameObject marker = Shown("Marker", poster.transform, Vector3.zero, false);
+        Add<WireframeBehaviour>(frame);
+        GameObject marker = Shown("Marker", poster.transform, Vector3.zero);
         Add<MeshFilter>(marker);
         Add<TurnOffBehaviour>(marker);
-        GameObject word = Shown("Word", poster.transform, Vector3.zero, false);
+        GameObject word = Shown("Word", poster.transform, Vector3.zero);
         Add<TurnOffWordBehaviour>(word);
-        Shown("Text", word.transform, Vector3.zero, false);
+        Shown("Text", word.transform, Vector3.zero);
 
         GameObject bridge = Shown("Drawbridge", poster.transform, new Vector3(0, -10, 0));
         Add<Animator>(bridge).StateLength = 4f;
@@ -197,7 +196,7 @@ public static class Levels
             Pair(VideoEvents.PointRight, random, VideoEventTimes.justmissed02_new, VideoEventTimes.soclose),
             Pair(VideoEvents.Miss, sequential, VideoEventTimes.justmissed01, VideoEventTimes.giveitanothershot01),
             Pair(VideoEvents.Instruct, sequential, VideoEventTimes.kickthefootball02, VideoEventTimes.flickthefooty01),
-            Pair(VideoEvents.Idle, sequential, VideoEventTimes.idle_smoothloop, VideoEventTimes.idle04_nodialogue),
+            Pair(VideoEvents.Idle, sequential, VideoEventTimes.idle_smoothloop),
         };
         Add<VideoInitializer>(controllerObject).Behaviours = new[] { controller.IntroVideo, controller.HighlightsVideo, controller.EventsVideo };
 
@@ -220,6 +219,7 @@ public static class Levels
         GameObject football = Make("Football");
         Add<SphereCollider>(football).radius = 1f;
         Add<Rigidbody>(football);
+        Add<AudioSource>(football);
         Add<MeshRenderer>(football);
         FlickBall flick = Add<FlickBall>(football);
         flick.goalColliderTag = "Goal";

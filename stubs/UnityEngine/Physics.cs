@@ -124,28 +124,34 @@ namespace UnityEngine
                 Collider own = body.collider;
                 if (own == null || !own.on) continue;
                 var now = new HashSet<Collider>(Colliders().Where(c => c.gameObject != body.gameObject && own.Overlaps(c, Vector3.zero)));
-                foreach (Collider other in now.Where(c => !body.touching.Contains(c)).ToList())
+                foreach (Collider other in now.ToList())
                 {
+                    bool entered = !body.touching.Contains(other);
                     if (other.isTrigger || own.isTrigger)
                     {
+                        if (!entered) continue;
                         body.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
                         other.gameObject.SendMessage("OnTriggerEnter", own, SendMessageOptions.DontRequireReceiver);
                         continue;
                     }
                     Vector3 relative = body.velocity - (other.rigidbody ? other.rigidbody.velocity : Vector3.zero);
-                    body.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = relative, collider = other }, SendMessageOptions.DontRequireReceiver);
-                    // Back out of the solid and bounce on the axis along which the bodies met.
+                    if (entered)
+                        body.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = relative, collider = other }, SendMessageOptions.DontRequireReceiver);
+                    // Back out of the solid along the axes on which the bodies met and bounce there;
+                    // along the others the body slides on, slowed a little.
                     body.transform.position -= move;
-                    Vector3 v = body.velocity;
+                    Vector3 v = body.velocity, kept = Vector3.zero;
                     for (int axis = 0; axis < 3; axis++)
                     {
                         Vector3 alone = Vector3.zero;
                         SetAxis(ref alone, axis, Axis(move, axis));
                         bool metHere = own.Overlaps(other, alone);
-                        SetAxis(ref v, axis, Axis(v, axis) * (metHere ? -body.bounciness : 0.9f));
+                        if (!metHere) kept += alone;
+                        SetAxis(ref v, axis, Axis(v, axis) * (metHere ? -body.bounciness : 0.98f));
                     }
+                    body.transform.position += kept;
                     body.velocity = v;
-                    now.Remove(other);
+                    move = kept;
                 }
                 body.touching.Clear();
                 body.touching.UnionWith(now);

@@ -97,7 +97,10 @@ namespace Qualcomm.Vuforia
 
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler)
         {
-            if (!handlers.Contains(handler)) handlers.Add(handler);
+            if (handlers.Contains(handler)) return;
+            handlers.Add(handler);
+            // A new handler learns the target's current status.
+            handler.OnTrackableStateChanged(CurrentStatus, CurrentStatus);
         }
 
         /// <summary>Host side: the camera finds or loses this target.</summary>
@@ -141,9 +144,9 @@ public class VideoPlayerHelper
     public bool SeekTo(float seekPosition)
     {
         if (state == MediaState.NOT_READY) return false;
-        position = seekPosition;
+        position = Math.Max(0, seekPosition);
         playedAt = Time.time;
-        Say("seeks to " + Seconds(seekPosition));
+        Say("seeks to " + Seconds(position));
         return true;
     }
 
