@@ -211,9 +211,9 @@ public static class Levels
     {
         var goal = new Vector3(0, -12, 4);
         Box<Collider>(Make("Goal", poster, goal), new Vector3(12, 3, 8), true);
-        Box<Collider>(Make("PointLeft", poster, goal + new Vector3(-11, 0, 0)), new Vector3(10, 3, 8), true);
-        Box<Collider>(Make("PointRight", poster, goal + new Vector3(11, 0, 0)), new Vector3(10, 3, 8), true);
-        Box<Collider>(Make("ResetZone", poster, new Vector3(0, -22, 10)), new Vector3(60, 6, 40), true);
+        Box<Collider>(Make("PointLeft", poster, goal + new Vector3(-11, 0, 0)), new Vector3(6, 3, 8), true);
+        Box<Collider>(Make("PointRight", poster, goal + new Vector3(11, 0, 0)), new Vector3(6, 3, 8), true);
+        Box<Collider>(Make("ResetZone", poster, new Vector3(0, -22, 10)), new Vector3(40, 6, 40), true);
         Box<Collider>(Make("Ground", poster, new Vector3(0, 0, -1)), new Vector3(200, 200, 2), false);
 
         GameObject football = Make("Football");

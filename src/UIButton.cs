@@ -9,6 +9,12 @@ public class UIButton : MonoBehaviour
 {
 	private bool _initialized;
 
+	// A button first activated after the HUD was set up, such as the torch's, wires itself.
+	void Awake()
+	{
+		Initialize();
+	}
+
 	// HudController calls this on every HUD enable; the click is connected once only.
 	public void Initialize()
 	{
