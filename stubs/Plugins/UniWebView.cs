@@ -10,7 +10,6 @@ public class UniWebViewMessage
     /// <summary>Parses uniwebview://PATH?key=value&amp;...; values are URL-decoded.</summary>
     public UniWebViewMessage(string rawMessage)
     {
-        this.rawMessage = rawMessage;
         string rest = rawMessage.Substring(rawMessage.IndexOf("://", StringComparison.Ordinal) + 3);
         int query = rest.IndexOf('?');
         path = query < 0 ? rest : rest.Substring(0, query);
@@ -24,7 +23,6 @@ public class UniWebViewMessage
         }
     }
 
-    public string rawMessage { get; private set; }
     public string path { get; private set; }
     public Dictionary<string, string> args { get; private set; }
 }

@@ -103,11 +103,9 @@ namespace UnityEngine
             string file = assets >= 0 ? Path.Combine(Application.streamingAssetsPath, url.Substring(assets + 9))
                 : url.StartsWith("file://") ? url.Substring(7) : url;
             text = File.Exists(file) ? File.ReadAllText(file) : "";
-            error = File.Exists(file) ? null : "file not found: " + file;
             isDone = true;
         }
         public string text { get; private set; }
-        public string error { get; private set; }
         public bool isDone { get; private set; }
     }
 
@@ -221,7 +219,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.on && c.tag == "MainCamera"); }
+            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.on && c.gameObject.tag == "MainCamera"); }
         }
 
         float TanHalf { get { return Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2); } }

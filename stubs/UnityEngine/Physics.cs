@@ -54,15 +54,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collision
     {
         public Vector3 relativeVelocity { get; internal set; }
         public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public static class LayerMask
@@ -102,7 +99,7 @@ namespace UnityEngine
                     far = System.Math.Min(far, System.Math.Max(t1, t2));
                     hit = near <= far;
                 }
-                if (hit && near < best) { best = near; hitInfo = new RaycastHit { collider = c, distance = near, point = ray.GetPoint(near) }; }
+                if (hit && near < best) { best = near; hitInfo = new RaycastHit { collider = c }; }
             }
             return hitInfo.collider != null;
         }

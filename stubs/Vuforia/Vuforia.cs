@@ -48,15 +48,14 @@ namespace Qualcomm.Vuforia
         public static CameraDevice Instance { get; private set; } = new CameraDevice();
         /// <summary>Host side: whether the device has a torch.</summary>
         public bool HasTorch = true;
-        public bool Running { get; private set; }
 
         /// <summary>Host side: a new device, as at start-up.</summary>
         public static void Reset(bool hasTorch) { Instance = new CameraDevice { HasTorch = hasTorch }; }
 
         public bool Init(CameraDirection direction) { Console.WriteLine("[camera] init " + direction); return true; }
         public bool Deinit() { Console.WriteLine("[camera] deinit"); return true; }
-        public bool Start() { Running = true; Console.WriteLine("[camera] start"); return true; }
-        public bool Stop() { Running = false; Console.WriteLine("[camera] stop"); return true; }
+        public bool Start() { Console.WriteLine("[camera] start"); return true; }
+        public bool Stop() { Console.WriteLine("[camera] stop"); return true; }
         public bool SetFlashTorchMode(bool on)
         {
             Console.WriteLine(HasTorch ? "[camera] torch " + (on ? "on" : "off") : "[camera] no torch");
