@@ -15,5 +15,7 @@ public static class Program
             if (Console.IsInputRedirected && line.Trim().Length > 0) Console.WriteLine("> " + line.Trim());
             if (!host.Run(line)) break;
         }
+        // The app closes: every object is destroyed, as the engine does on quit.
+        UnityEngine.Engine.Reset();
     }
 }

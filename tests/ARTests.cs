@@ -122,14 +122,17 @@ public class ARTests : HostTest
     }
 
     [Fact]
-    public void PausingStopsTheCameraOnIOSAndShowsTheCoverAgain()
+    public void PausingStopsTheCameraOnIOSAndTheVideosAndShowsTheCoverAgain()
     {
         StartAR();
-        Run("wait 2.1");
+        Run("track on", "wait 5");
         string log = Run("pause on");
         Assert.Contains("[camera] stop", log);
         Assert.Contains("[camera] deinit", log);
+        Assert.Contains("[video] IntroVideo.mp4: stops", log);
         Assert.True(GameObject.Find("ARCover"));
-        Assert.DoesNotContain("[camera]", Run("pause off"));
+        log = Run("pause off", "wait 1.1");
+        Assert.DoesNotContain("[camera]", log);
+        Assert.Contains("[video] IntroVideo.mp4: plays from 3.9", log);
     }
 }

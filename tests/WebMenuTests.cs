@@ -42,6 +42,7 @@ public class WebMenuTests : HostTest
         var without = WebView.WebViewCallParams.Parse(new Dictionary<string, string> { ["params"] = "playTapSound" });
         Assert.False(without.HasCallback);
         Assert.Throws<System.Exception>(() => without.GetCallbackString("ok"));
+        Assert.Equal("[WebViewJavscriptException: ErrorMsg=boom, Url=index.html, LineNumber=12]", new WebViewJavscriptException("boom", "index.html", "12").ToString());
     }
 
     [Fact]
