@@ -56,24 +56,34 @@ namespace CommandLibrary
 			};
 		}
 
-		private static CommandDelegate Duration(CommandDuration command, double duration)
+		// Runs begin at the start of each pass, then command with the normalized time.
+		private static CommandDelegate Duration(CommandDo begin, CommandDuration command, double duration)
 		{
 			double elapsed = 0.0;
+			bool running = false;
 			return (ref double deltaTime) =>
 			{
+				if (!running)
+				{
+					running = true;
+					begin();
+				}
 				elapsed += deltaTime;
 				bool finished = elapsed >= duration;
 				command(finished || duration <= 0.0 ? 1.0 : elapsed / duration);
 				deltaTime = finished ? elapsed - duration : 0.0;
 				if (finished)
+				{
 					elapsed = 0.0;
+					running = false;
+				}
 				return finished;
 			};
 		}
 
 		public static CommandDelegate WaitForSeconds(double duration)
 		{
-			return Duration(t => { }, duration);
+			return Duration(() => { }, t => { }, duration);
 		}
 
 		public static CommandDelegate WaitForFrames(int frames)
@@ -131,35 +141,15 @@ namespace CommandLibrary
 		public static CommandDelegate ChangeTo(Ref<float> value, float end, double duration, CommandEase ease)
 		{
 			float start = 0f;
-			bool started = false;
-			return Duration(t =>
-			{
-				if (!started)
-				{
-					start = value.Value;
-					started = true;
-				}
-				value.Value = start + (end - start) * (float)ease(t);
-				if (t >= 1.0)
-					started = false;
-			}, duration);
+			return Duration(() => start = value.Value,
+				t => value.Value = start + (end - start) * (float)ease(t), duration);
 		}
 
 		public static CommandDelegate ScaleTo(GameObject gameObject, float scale, double duration, CommandEase ease)
 		{
 			Vector3 start = Vector3.one;
-			bool started = false;
-			return Duration(t =>
-			{
-				if (!started)
-				{
-					start = gameObject.transform.localScale;
-					started = true;
-				}
-				gameObject.transform.localScale = start + (Vector3.one * scale - start) * (float)ease(t);
-				if (t >= 1.0)
-					started = false;
-			}, duration);
+			return Duration(() => start = gameObject.transform.localScale,
+				t => gameObject.transform.localScale = start + (Vector3.one * scale - start) * (float)ease(t), duration);
 		}
 	}
 }

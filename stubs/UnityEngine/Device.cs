@@ -82,10 +82,11 @@ namespace UnityEngine
         static void Set(string key, string value)
         {
             values[key] = value;
-            File.WriteAllText(path, JsonSerializer.Serialize(values));
+            Save();
         }
+        static void Save() { File.WriteAllText(path, JsonSerializer.Serialize(values)); }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (values.Remove(key)) File.WriteAllText(path, JsonSerializer.Serialize(values)); }
+        public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
         public static int GetInt(string key, int defaultValue = 0) { string v = Get(key, "i:"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
         public static float GetFloat(string key, float defaultValue = 0) { string v = Get(key, "f:"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
