@@ -47,8 +47,8 @@ public class Host
         {
             case "frames": Frames(int.Parse(w[1])); break;
             case "wait": Wait(Number(w[1])); break;
-            case "page": WebView()?.ReceiveMessage(rest); break;
-            case "webkey": WebView()?.ReceiveKeyCode(int.Parse(w[1])); break;
+            case "page": Deliver(() => WebView()?.ReceiveMessage(rest)); break;
+            case "webkey": int key = int.Parse(w[1]); Deliver(() => WebView()?.ReceiveKeyCode(key)); break;
             case "key":
                 Input.SetKey(KeyCode.Escape, true);
                 Engine.Frame();
@@ -75,6 +75,13 @@ public class Host
         return true;
     }
 
+    /// <summary>Hands a device report to the scripts as the engine does: what a script throws is logged.</summary>
+    static void Deliver(Action report)
+    {
+        try { report(); }
+        catch (Exception e) { Debug.LogException(e); }
+    }
+
     static UniWebView WebView()
     {
         UniWebView view = UnityEngine.Object.FindObjectsOfType<UniWebView>().FirstOrDefault(v => v.gameObject.activeInHierarchy);
@@ -99,7 +106,7 @@ public class Host
     {
         EventSystem events = EventSystem.current;
         if (events) events.PointerOverUI = overUI;
-        FingerGestures.Fire(new TapGesture { StartPosition = point, Position = point });
+        Deliver(() => FingerGestures.Fire(new TapGesture { StartPosition = point, Position = point }));
         if (events) events.PointerOverUI = false;
     }
 
@@ -113,14 +120,14 @@ public class Host
             Console.WriteLine("[host] no button " + name + " on the screen");
             return;
         }
-        button.onClick.Invoke();
+        Deliver(button.onClick.Invoke);
         Touch(go.transform.position, true);
     }
 
     static void Swipe(Vector2 from, Vector2 to, float seconds)
     {
-        FingerGestures.Fire(new DragGesture { StartPosition = from, Position = to, ElapsedTime = seconds, Phase = ContinuousGesturePhase.Ended });
-        FingerGestures.Fire(new SwipeGesture { StartPosition = from, Position = to, ElapsedTime = seconds, Velocity = (to - from).magnitude / seconds });
+        Deliver(() => FingerGestures.Fire(new DragGesture { StartPosition = from, Position = to, ElapsedTime = seconds, Phase = ContinuousGesturePhase.Ended }));
+        Deliver(() => FingerGestures.Fire(new SwipeGesture { StartPosition = from, Position = to, ElapsedTime = seconds, Velocity = (to - from).magnitude / seconds }));
     }
 
     static void Screen()

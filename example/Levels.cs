@@ -50,7 +50,9 @@ public static class Levels
         webView.Url = "/index.html";
         webView.WebViewTapSound = Clip("tap", 0.2f);
         Add<HideAfterWebviewLoad>(Picture(Make("LoadingCover"), "loading", new Rect(0, 0, 1136, 640)).gameObject);
-        Add<HideAfterTime>(Picture(Make("Logo"), "logo", new Rect(468, 420, 200, 100)).gameObject).Timeout = 3f;
+        GameObject logo = Picture(Make("Logo"), "logo", new Rect(468, 420, 200, 100)).gameObject;
+        Add<HideAfterTime>(logo).Timeout = 3f;
+        Add<EnableWhenBackgrounding>(logo);
         Add<Initialization>(Make("Initialization"));
 
         GameObject arCamera = Make("ARCamera", null, new Vector3(0, -5, 60));
@@ -65,7 +67,6 @@ public static class Levels
         Add<EnableDisableAR>(Make("AR")).ObjectEnabledWhenARDisabled = backdrop;
         GameObject cover = Picture(Make("ARCover"), "ar-cover", new Rect(0, 0, 1136, 640)).gameObject;
         Add<DisableWhenAREnabled>(cover);
-        Add<EnableWhenBackgrounding>(cover);
 
         Hud();
         Add<EventSystem>(Make("EventSystem"));

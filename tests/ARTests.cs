@@ -122,7 +122,7 @@ public class ARTests : HostTest
     }
 
     [Fact]
-    public void PausingStopsTheCameraOnIOSAndTheVideosAndShowsTheCoverAgain()
+    public void PausingStopsTheCameraOnIOSAndTheVideosAndTheGameShowsAgainOnResume()
     {
         StartAR();
         Run("track on", "wait 5");
@@ -130,9 +130,12 @@ public class ARTests : HostTest
         Assert.Contains("[camera] stop", log);
         Assert.Contains("[camera] deinit", log);
         Assert.Contains("[video] IntroVideo.mp4: stops", log);
-        Assert.True(GameObject.Find("ARCover"));
-        log = Run("pause off", "wait 1.1");
+        Assert.True(GameObject.Find("Logo"));
+        log = Run("pause off", "wait 1.1", "screen");
         Assert.DoesNotContain("[camera]", log);
         Assert.Contains("[video] IntroVideo.mp4: plays from 3.9", log);
+        Assert.DoesNotContain("gui texture ARCover", log);
+        Assert.DoesNotContain("gui texture Logo", log);
+        Assert.Contains("renderer IntroVideo", log);
     }
 }

@@ -33,6 +33,24 @@ public class WebMenuTests : HostTest
     }
 
     [Fact]
+    public void WhatAScriptThrowsOnADeviceReportIsLoggedAndTheHostGoesOn()
+    {
+        Start();
+        Run("wait 0.3", "frames 2");
+        string log = Run("page uniwebview://call?params=checkSkipTutorial&callbackIndex=x", "page uniwebview://call?params=checkSkipTutorial&callbackIndex=3");
+        Assert.Contains("exception: System.FormatException", log);
+        Assert.Contains("window.handleCallback(3, 'False');", log);
+        GameObject.Find("WebView").GetComponent<UniWebView>().OnReceivedKeyCode += (view, key) => throw new System.Exception("key");
+        FingerGestures.EventHandler throwing = gesture => throw new System.Exception("gesture");
+        FingerGestures.OnGestureEvent += throwing;
+        Run(EnableAR, "frames 3");
+        GameObject.Find("Exit").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => throw new System.Exception("click"));
+        log = Run("webkey 4", "tap 1 1", "swipe 1 1 2 2 1", "click Exit");
+        FingerGestures.OnGestureEvent -= throwing;
+        foreach (string thrown in new[] { "key", "gesture", "click" }) Assert.Contains("exception: System.Exception: " + thrown, log);
+    }
+
+    [Fact]
     public void CallParamsParseWithAndWithoutACallbackIndex()
     {
         var withIndex = WebView.WebViewCallParams.Parse(new Dictionary<string, string> { ["params"] = "openLink|\"x\"", ["callbackIndex"] = "12" });
