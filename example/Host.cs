@@ -99,7 +99,7 @@ public class Host
             return;
         }
         foreach (TrackableBehaviour target in UnityEngine.Object.FindObjectsOfType<TrackableBehaviour>().Where(t => t.gameObject.activeInHierarchy))
-            target.SetStatus(found ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NOT_FOUND);
+            Deliver(() => target.SetStatus(found ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NOT_FOUND));
     }
 
     static void Touch(Vector2 point, bool overUI)

@@ -45,9 +45,10 @@ public class WebMenuTests : HostTest
         FingerGestures.OnGestureEvent += throwing;
         Run(EnableAR, "frames 3");
         GameObject.Find("Exit").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => throw new System.Exception("click"));
-        log = Run("webkey 4", "tap 1 1", "swipe 1 1 2 2 1", "click Exit");
+        Events.instance.AddListener<TrackingStateChangedEvent>(e => throw new System.Exception("track"));
+        log = Run("webkey 4", "tap 1 1", "swipe 1 1 2 2 1", "track on", "click Exit");
         FingerGestures.OnGestureEvent -= throwing;
-        foreach (string thrown in new[] { "key", "gesture", "click" }) Assert.Contains("exception: System.Exception: " + thrown, log);
+        foreach (string thrown in new[] { "key", "gesture", "track", "click" }) Assert.Contains("System.Exception: " + thrown, log);
     }
 
     [Fact]
