@@ -48,7 +48,8 @@ public class WebMenuTests : HostTest
         Events.instance.AddListener<TrackingStateChangedEvent>(e => throw new System.Exception("track"));
         log = Run("webkey 4", "tap 1 1", "swipe 1 1 2 2 1", "track on", "click Exit");
         FingerGestures.OnGestureEvent -= throwing;
-        foreach (string thrown in new[] { "key", "gesture", "track", "click" }) Assert.Contains("System.Exception: " + thrown, log);
+        foreach (string thrown in new[] { "key", "gesture", "click" }) Assert.Contains("exception: System.Exception: " + thrown, log);
+        Assert.Contains("---> System.Exception: track", log);
     }
 
     [Fact]
