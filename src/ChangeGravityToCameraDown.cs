@@ -8,9 +8,10 @@ public class ChangeGravityToCameraDown : MonoBehaviour
 {
 	public Vector3 defaultGravity = new Vector3(0, 0, 90);
 	public float gravityStrength = 90f;
+	private bool _gravityModeEnabled = true;
 	void Update()
 	{
-		if( enabled && Input.accelerationEventCount > 0 )
+		if( _gravityModeEnabled && Input.accelerationEventCount > 0 )
 		{
 			Vector3 dir = Vector3.zero;
 
@@ -32,8 +33,8 @@ public class ChangeGravityToCameraDown : MonoBehaviour
 	{
 		if( GUI.Button( new Rect(0, 0, 150, 50), "Toggle Gravity Mode" ) )
 		{
-			enabled = !enabled;
-			if( !enabled )
+			_gravityModeEnabled = !_gravityModeEnabled;
+			if( !_gravityModeEnabled )
 				Physics.gravity = defaultGravity;
 		}
 	}

@@ -198,7 +198,7 @@ public class HudController : MonoBehaviour {
 	}
 	private void HandleEnableAREvent( EnableAREvent e )
 	{
-		setHudEnabled( true );
+		setHudEnabled( e.Enable );
 		setPopupImagesEnabled( false );
 	}
 }

@@ -28,9 +28,14 @@ public class MusicController : MonoBehaviour
     private bool _muted = true;
 
     /// <summary>
-    /// Overwritten in OnEnable by the inspector volume, which becomes the fade-in target.
+    /// Overwritten in Awake by the inspector volume, which becomes the fade-in target.
     /// </summary>
     float _originalAudioLevel = 0.5f;
+
+    void Awake()
+    {
+        _originalAudioLevel = audio.volume;
+    }
 
     void OnEnable()
     {
@@ -43,7 +48,6 @@ public class MusicController : MonoBehaviour
         _queue = new CommandQueue();
 
         audio.clip = MusicClip;
-        _originalAudioLevel = audio.volume;
     }
 
     void Update()

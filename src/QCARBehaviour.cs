@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Both listener bookkeeping and the AR start live here. The camera is left off until an
-/// EnableAREvent arrives.
+/// EnableAREvent that enables AR arrives.
 /// </summary>
 [RequireComponent(typeof (Camera))]
 public class QCARBehaviour : QCARAbstractBehaviour {
@@ -12,13 +12,20 @@ public class QCARBehaviour : QCARAbstractBehaviour {
     // Use this for initialization
     QCARBehaviour() {
         mAndroidUnityPlayer = new AndroidUnityPlayer();
-	    // Listens only once. The handler removes itself, so a later EnableAREvent never reaches
-	    // this instance.
+	    // Listens until AR is first enabled. The handler then removes itself, so a later EnableAREvent
+	    // never reaches this instance; OnDestroy removes it if AR was never enabled.
 	    Events.instance.AddListener<EnableAREvent>(HandleEnableAREvent);
         _subscribed = true;
     }
 
+    void OnDestroy() {
+        if (_subscribed)
+            Events.instance.RemoveListener<EnableAREvent>(HandleEnableAREvent);
+    }
+
     void HandleEnableAREvent(EnableAREvent e) {
+        if (!e.Enable)
+            return;
 		Debug.Log ("------->ENABLING AR!!!!!");
         Debug.Log("AR INIT: " + QCARUnity.CheckInitializationError());
         if (Application.platform == RuntimePlatform.IPhonePlayer)

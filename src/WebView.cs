@@ -367,8 +367,8 @@ public class WebView : MonoBehaviour
 		string bundleUrl = "jar:file://" + Application.dataPath + "!/assets/";
         WWW www = new WWW(bundleUrl+"email.html");
         
-        // Blocks the calling thread once for 500 ms. isDone is not checked again afterwards.
-        if (!www.isDone) {
+        // Blocks the calling thread in 500 ms steps until the asset has been read.
+        while (!www.isDone) {
             Thread.Sleep(500);
         }
 

@@ -39,6 +39,26 @@ public class ARTests : HostTest
         Assert.False(TrackerManager.Instance.GetTracker<ImageTracker>().IsActive);
         Assert.Equal(0, Spawned);
         Assert.True(GameObject.Find("MenuBackdrop"));
+        Assert.False(GameObject.Find("Exit"));
+    }
+
+    [Fact]
+    public void AnAROffRequestStartsNoCameraAndALaterOnRequestDoes()
+    {
+        Start();
+        string log = Run("wait 0.3", "frames 16", "page uniwebview://call?params=EnableAR|false", "frames 3");
+        Assert.DoesNotContain("[camera]", log);
+        Assert.Contains("[camera] init CAMERA_BACK", Run(EnableAR, "frames 3"));
+    }
+
+    [Fact]
+    public void AReloadedSceneLeavesNoARCameraListening()
+    {
+        Start();
+        Run("wait 0.3", "frames 16");
+        Application.LoadLevel(1);
+        string log = Run("frames 16", EnableAR, "frames 3");
+        Assert.Single(log.Split('\n'), line => line == "[camera] init CAMERA_BACK");
     }
 
     [Fact]

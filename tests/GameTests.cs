@@ -155,7 +155,7 @@ public class GameTests : HostTest
     }
 
     [Fact]
-    public void TheGravityToolTurnsTheAccelerometerIntoGravityUntilToggledOff()
+    public void TheGravityToolTurnsTheAccelerometerIntoGravityUntilToggledOffAndBackOn()
     {
         Start();
         Run("wait 0.3", "frames 2", "tilt 0.5 0 -0.8", "frames 1");
@@ -163,6 +163,10 @@ public class GameTests : HostTest
         Assert.Contains("gui text GravityIndicator: Gravity: (-45.0, 0.0, -72.0)", Run("screen"));
         Run("gui Toggle Gravity Mode", "tilt 0 0 -1", "frames 1");
         Assert.Equal(new Vector3(0, 0, 90), Physics.gravity);
-        Assert.Contains("Gravity: (0.0, 0.0, 90.0)", Run("screen"));
+        string screen = Run("screen");
+        Assert.Contains("Gravity: (0.0, 0.0, 90.0)", screen);
+        Assert.Contains("gui button Toggle Gravity Mode", screen);
+        Run("gui Toggle Gravity Mode", "tilt 0.5 0 -0.8", "frames 1");
+        Assert.Equal(new Vector3(-45, 0, -72), Physics.gravity);
     }
 }
