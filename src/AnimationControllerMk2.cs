@@ -224,13 +224,13 @@ public class AnimationControllerMk2 : MonoBehaviour {
         {
             SaveGlobalState();
             // Stored as 1 once the main sequence has finished, else 0.
-            PlayerPrefs.SetInt("BALL_CONTROLLER_ACTIVE", _triggeredFinishMainSequence ? 1 : 0);
+            PlayerPrefs.SetInt(PlayerPrefKeys.BALL_CONTROLLER_ACTIVE, _triggeredFinishMainSequence ? BallController.TRUE_INT : BallController.FALSE_INT);
         }
         // Runs after any save, so a clear request removes the state even if it was just written.
         if (_clearStateOnDestroy)
         {
-            PlayerPrefs.DeleteKey("ANIM_CONTROLLER_STATE");
-            PlayerPrefs.DeleteKey("BALL_CONTROLLER_ACTIVE");
+            PlayerPrefs.DeleteKey(PlayerPrefKeys.ANIM_CONTROLLER_STATE);
+            PlayerPrefs.DeleteKey(PlayerPrefKeys.BALL_CONTROLLER_ACTIVE);
         }
     }
 
@@ -725,7 +725,7 @@ public class AnimationControllerMk2 : MonoBehaviour {
             StringWriter writer = new StringWriter();
             serializer.Serialize(writer, state);
             Debug.Log("Saving animation controller state...");
-            PlayerPrefs.SetString("ANIM_CONTROLLER_STATE", writer.ToString());
+            PlayerPrefs.SetString(PlayerPrefKeys.ANIM_CONTROLLER_STATE, writer.ToString());
         }
         catch (Exception e)
         {
@@ -733,7 +733,7 @@ public class AnimationControllerMk2 : MonoBehaviour {
             Debug.LogException(e);
             Debug.LogError("State will not be restored.");
             // A failed save removes the key so an older state is not restored later.
-            PlayerPrefs.DeleteKey("ANIM_CONTROLLER_STATE");
+            PlayerPrefs.DeleteKey(PlayerPrefKeys.ANIM_CONTROLLER_STATE);
         }
     }
 
@@ -741,7 +741,7 @@ public class AnimationControllerMk2 : MonoBehaviour {
     {
         try
         {
-            string serializedState = PlayerPrefs.GetString("ANIM_CONTROLLER_STATE");
+            string serializedState = PlayerPrefs.GetString(PlayerPrefKeys.ANIM_CONTROLLER_STATE);
             // PlayerPrefs returns an empty string for a missing key, so no saved state leaves the
             // defaults in place.
             if (serializedState != null && serializedState.Trim().Length > 0)
@@ -762,7 +762,7 @@ public class AnimationControllerMk2 : MonoBehaviour {
             Debug.LogException(e);
             Debug.LogError("State will be reset.");
             // Unreadable state is deleted so the same failure does not repeat in every scene.
-            PlayerPrefs.DeleteKey("ANIM_CONTROLLER_STATE");
+            PlayerPrefs.DeleteKey(PlayerPrefKeys.ANIM_CONTROLLER_STATE);
         }
     }
     #endregion State Bits

@@ -22,7 +22,7 @@ public class BallController : MonoBehaviour {
 	{
 		// A stored flag lets interaction resume at once, skipping the wait for
 		// StartInteractiveModeEvent.
-		if( PlayerPrefs.GetInt( "BALL_CONTROLLER_ACTIVE", FALSE_INT ) == TRUE_INT )
+		if( PlayerPrefs.GetInt( PlayerPrefKeys.BALL_CONTROLLER_ACTIVE, FALSE_INT ) == TRUE_INT )
 		{
 			enableBallInteraction();
 		}

@@ -48,7 +48,7 @@ public class StartDrawbrigeAnimWhenTracking : MonoBehaviour
         Events.instance.AddListener<SupressGameSequenceStateSaveEvent>(HandleSupressAnimControllerStateSaveEvent);
 
         // restore the playback time
-        _playbackTime = PlayerPrefs.GetFloat("DRAWBRIDGE_ANIM_POS", 0f);
+        _playbackTime = PlayerPrefs.GetFloat(PlayerPrefKeys.DRAWBRIDGE_ANIM_POS, 0f);
         // A saved position above zero means the start sound already played in an earlier session,
         // so it is not played again.
         if (_playbackTime > float.Epsilon)
@@ -115,12 +115,12 @@ public class StartDrawbrigeAnimWhenTracking : MonoBehaviour
         if (!_supressStateSaveOnDestroy)
         {
             // write the playback time to the app
-            PlayerPrefs.SetFloat("DRAWBRIDGE_ANIM_POS", _playbackTime);
+            PlayerPrefs.SetFloat(PlayerPrefKeys.DRAWBRIDGE_ANIM_POS, _playbackTime);
         }
 
         if (_clearStateOnDestroy)
         {
-            PlayerPrefs.DeleteKey("DRAWBRIDGE_ANIM_POS");
+            PlayerPrefs.DeleteKey(PlayerPrefKeys.DRAWBRIDGE_ANIM_POS);
         }
 
         Events.instance.RemoveListener<SupressGameSequenceStateSaveEvent>(HandleSupressAnimControllerStateSaveEvent);

@@ -284,7 +284,7 @@ public class WebView : MonoBehaviour
 	    bool enable = Convert.ToBoolean(paramsObj.Args[1]);
 
         // Any AR toggle, on or off, marks the tutorial as seen for checkSkipTutorial.
-        PlayerPrefs.SetInt("SKIP_TUTORIAL", 1);
+        PlayerPrefs.SetInt(PlayerPrefKeys.SKIP_TUTORIAL, 1);
 
 	    Events.instance.Raise(new EnableAREvent(enable));
 	}
@@ -308,9 +308,9 @@ public class WebView : MonoBehaviour
     {
         bool skipTutorial = false;
 
-        if(PlayerPrefs.HasKey("SKIP_TUTORIAL")) {
+        if(PlayerPrefs.HasKey(PlayerPrefKeys.SKIP_TUTORIAL)) {
             // A missing key means the tutorial is not skipped.
-            skipTutorial = PlayerPrefs.GetInt("SKIP_TUTORIAL") == 1;
+            skipTutorial = PlayerPrefs.GetInt(PlayerPrefKeys.SKIP_TUTORIAL) == 1;
         }
 
         _webViewObject.EvaluatingJavaScript(paramsObj.GetCallbackString(skipTutorial.ToString()));
