@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// global:: makes the base resolve to the top-level GameEvent.
-/// </summary>
-public class DrawbridgeAnimationFinishedEvent : global::GameEvent {
+public class DrawbridgeAnimationFinishedEvent : GameEvent {
 	public DrawbridgeAnimationFinishedEvent() {
 	}
 }

@@ -2,11 +2,11 @@ using UnityEngine;
 using Qualcomm.Vuforia;
 using UnityEngine.UI;
 
+/// <summary>
+/// Sets up the overlay buttons, popups, torch toggle and menu return, and maps the back key to
+/// an event.
+/// </summary>
 public class HudController : MonoBehaviour {
-	/// <summary>
-	/// Sets up the overlay buttons, popups, torch toggle and menu return, and maps the back key to
-	/// an event.
-	/// </summary>
 	private const double MENU_LOAD_DELAY = 0.25;
 	public UIButton ExitButton;
 	public UIButton HelpButton;
